@@ -101,6 +101,8 @@ namespace SerializeBasic
                 return;
             }
 
+            // Boxed once, so that loaded values set into a value type reach objData.
+            object objBox = objData;
             foreach(var item in propertis)
             {
                 string strTagName = item.Name;
@@ -119,9 +121,7 @@ namespace SerializeBasic
                     {
                         continue;
                     }
-                    // GetValue on the boxed objData reads the current value, so the ref parameter
-                    // matters only for loading.
-                    object objValue = item.GetValue(objData);
+                    object objValue = item.GetValue(objBox);
                     string strValue = ConvertManager.Convert(objValue);
                     if(!string.IsNullOrEmpty(strValue))
                         serializeStream.Ser(strTagName, ref strValue);
@@ -141,10 +141,11 @@ namespace SerializeBasic
                     {
                         object objValue=ConvertManager.Convert(item.PropertyType, strValue);
                         if(objValue!=null)
-                            item.SetValue(objData, objValue);
+                            item.SetValue(objBox, objValue);
                     }
                 }
             }
+            objData = (T)objBox;
         }
 
         /// <summary>
@@ -163,6 +164,8 @@ namespace SerializeBasic
                 return;
             }
 
+            // Boxed once, so that loaded values set into a value type reach objData.
+            object objBox = objData;
             foreach (var item in fields)
             {
                 string strTagName = item.Name;
@@ -175,10 +178,7 @@ namespace SerializeBasic
 
                 if (serializeStream.IsSaving())
                 {
-                    // For a value type T, objData is boxed here. SetValue later writes into that
-                    // box, not into the caller's struct, unless ConvertManager or the reflection
-                    // path reuses the box.
-                    object objValue = item.GetValue(objData);
+                    object objValue = item.GetValue(objBox);
                     string strValue = ConvertManager.Convert(objValue);
 
                     if (!string.IsNullOrEmpty(strValue))
@@ -192,10 +192,11 @@ namespace SerializeBasic
                     {
                         object objValue = ConvertManager.Convert(item.FieldType, strValue);
                         if (objValue != null)
-                            item.SetValue(objData, objValue);
+                            item.SetValue(objBox, objValue);
                     }
                 }
             }
+            objData = (T)objBox;
         }
 
         public static void Ser<T>(this ISerializeStream serializeStream, string strTagName, ref T data)

@@ -23,35 +23,33 @@ namespace SerializeBasic.Example
     /// </summary>
     public static class Program
     {
+        /// <summary>
+        /// The same calls save or load, as the stream's IsSaving tells.
+        /// </summary>
+        private static void SerializeAll(XmlSerializeStream stream, Patient patient, ref List<int> vecDoses, ref string strModality)
+        {
+            string strSection = "Study";
+            stream.SerializeObject(patient);
+            stream.Serialize("Doses", ref vecDoses);
+            stream.Push(ref strSection);
+            stream.Ser("Modality", ref strModality, "unknown");
+            stream.Pop();
+            stream.Closed();
+        }
+
         public static void Main()
         {
             string strXmlPath = Path.Combine(Path.GetTempPath(), "SerializeBasicExample", "patient.xml");
 
-            Patient patient = new Patient { Name = "Ada", Age = 36 };
             List<int> vecDoses = new List<int> { 5, 10, 20 };
-            string strSection = "Study";
             string strModality = "PET";
-
-            XmlSerializeStream saveStream = new XmlSerializeStream(true, strXmlPath);
-            saveStream.SerializeObject(patient);
-            saveStream.Serialize("Doses", ref vecDoses);
-            saveStream.Push(ref strSection);
-            saveStream.Ser("Modality", ref strModality, "");
-            saveStream.Pop();
-            saveStream.Closed();
+            SerializeAll(new XmlSerializeStream(true, strXmlPath), new Patient { Name = "Ada", Age = 36 }, ref vecDoses, ref strModality);
             Console.WriteLine(File.ReadAllText(strXmlPath));
 
             Patient loaded = new Patient();
             List<int> vecLoaded = null;
             string strLoadedModality = null;
-
-            XmlSerializeStream loadStream = new XmlSerializeStream(false, strXmlPath);
-            loadStream.SerializeObject(loaded);
-            loadStream.Serialize("Doses", ref vecLoaded);
-            loadStream.Push(ref strSection);
-            loadStream.Ser("Modality", ref strLoadedModality, "unknown");
-            loadStream.Pop();
-            loadStream.Closed();
+            SerializeAll(new XmlSerializeStream(false, strXmlPath), loaded, ref vecLoaded, ref strLoadedModality);
 
             Console.WriteLine("Name: " + loaded.Name + ", Age: " + loaded.Age);
             Console.WriteLine("Doses: " + string.Join(", ", vecLoaded));

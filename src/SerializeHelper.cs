@@ -254,7 +254,7 @@ namespace SerializeBasic
 
 
         /// <summary>
-        /// Each list item is written under its runtime type name plus its index, for example
+        /// Each list item is written under the list's element type name plus its index, for example
         /// "Int320", "Int321". A null list on save writes nothing, not even the wrapper node.
         /// </summary>
         public static void Serialize<T>(this ISerializeStream serializeStream, string strTagName, ref List<T> data)
@@ -268,7 +268,7 @@ namespace SerializeBasic
                     for (int index = 0; index < data.Count; index++)
                     {
                         T item = data[index];
-                        var strName = item.GetType().Name + index;
+                        var strName = typeof(T).Name + index;
                         string strValue = ConvertManager.Convert(item);
 
                         serializeStream.Ser(strName, ref strValue);
@@ -279,8 +279,7 @@ namespace SerializeBasic
             else
             {
                 // Loading always replaces data with a new list. The count comes from the number of
-                // child nodes, and the names are rebuilt from typeof(T). Items saved as a derived
-                // runtime type will therefore not be found under those names.
+                // child nodes, and the names are rebuilt from typeof(T), as on save.
                 data = new List<T>();
 
                 serializeStream.Push(ref strTagName);

@@ -69,14 +69,14 @@ namespace SerializeBasic
         /// <returns>true or false</returns>
         public static bool GetValue<T>(XmlNode parent, string strKey, out T strValue)
         {
-            // The child node is created as a side effect even when only reading. When the node has
-            // no content, this returns false and strValue stays at default(T).
+            // When the child is missing or has no content, this returns false and strValue stays at
+            // default(T).
             strValue = default(T);
 
             if (string.IsNullOrEmpty(strKey) || parent == null)
                 return false;
-            XmlNode node1 = GetChildNode(parent, strKey);
-            XmlNode node2 = node1.FirstChild;
+            XmlNode node1 = firstChildElement(parent, strKey);
+            XmlNode node2 = node1?.FirstChild;
             if (node2 == null)
             {
                 return false;

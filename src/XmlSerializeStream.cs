@@ -18,7 +18,7 @@ namespace SerializeBasic
         private void SaveXmlFile(string fileName, XmlDocument m_DomDoc)
         {
             string strFilePath = Path.GetDirectoryName(fileName);
-            if (!Directory.Exists(strFilePath))
+            if (!string.IsNullOrEmpty(strFilePath) && !Directory.Exists(strFilePath))
             {
                 Directory.CreateDirectory(strFilePath);
             }
@@ -61,7 +61,7 @@ namespace SerializeBasic
             if (m_bIsForSave)
             {
                 string strPath = Path.GetDirectoryName(fileName);
-                if(!Directory.Exists(strPath))
+                if(!string.IsNullOrEmpty(strPath) && !Directory.Exists(strPath))
                 {
                     Directory.CreateDirectory(strPath);
                 }
@@ -79,8 +79,16 @@ namespace SerializeBasic
                     // Closed.
                     throw new Exception("文件不存在");
                 }
-                fileStream = new FileStream(xmlPath, FileMode.Open, FileAccess.ReadWrite);
-                m_DomDoc.Load(fileStream);
+                fileStream = new FileStream(xmlPath, FileMode.Open, FileAccess.Read);
+                try
+                {
+                    m_DomDoc.Load(fileStream);
+                }
+                catch
+                {
+                    fileStream.Dispose();
+                    throw;
+                }
             }
 
             if (bFound)
@@ -335,12 +343,17 @@ namespace SerializeBasic
         /// </summary>
         public void Closed()
         {
-            if (m_bIsForSave)
+            try
             {
-                m_DomDoc.Save(fileStream);
+                if (m_bIsForSave)
+                {
+                    m_DomDoc.Save(fileStream);
+                }
             }
-
-            fileStream?.Dispose();
+            finally
+            {
+                fileStream?.Dispose();
+            }
         }
     }
 }

@@ -68,14 +68,17 @@ namespace SerializeBasic.Tests
         [Fact]
         public void TaggedTextLoadsSavedValueOrDefault()
         {
+            // A bare file name, with no directory part, saves in the current directory.
+            string strXmlPath = Guid.NewGuid() + ".xml";
             string strTitle = "Bone scan";
-            XmlSerializeStream load = SaveThenLoad(NewXmlPath(), s => s.Ser("Title", ref strTitle, ""));
+            XmlSerializeStream load = SaveThenLoad(strXmlPath, s => s.Ser("Title", ref strTitle, ""));
 
             string strLoaded = null;
             string strMissing = null;
             load.Ser("Title", ref strLoaded, "none");
             load.Ser("Missing", ref strMissing, "none");
             load.Closed();
+            File.Delete(strXmlPath);
 
             Assert.Equal("Bone scan", strLoaded);
             Assert.Equal("none", strMissing);
@@ -151,13 +154,21 @@ namespace SerializeBasic.Tests
         public void GenericListRoundTrips()
         {
             List<int> vecDoses = new List<int> { 5, 10, 20 };
-            XmlSerializeStream load = SaveThenLoad(NewXmlPath(), s => s.Serialize("Doses", ref vecDoses));
+            List<string> vecNotes = new List<string> { "a", null };
+            XmlSerializeStream load = SaveThenLoad(NewXmlPath(), s =>
+            {
+                s.Serialize("Doses", ref vecDoses);
+                s.Serialize("Notes", ref vecNotes);
+            });
 
             List<int> vecLoaded = null;
+            List<string> vecLoadedNotes = null;
             load.Serialize("Doses", ref vecLoaded);
+            load.Serialize("Notes", ref vecLoadedNotes);
             load.Closed();
 
             Assert.Equal(new List<int> { 5, 10, 20 }, vecLoaded);
+            Assert.Equal(new List<string> { "a", null }, vecLoadedNotes);
         }
 
         [Fact]
@@ -220,18 +231,22 @@ namespace SerializeBasic.Tests
         {
             XmlDocument doc = new XmlDocument();
             XmlNode root = XmlFileUtil.GetXmlRoot(doc, "Records");
+            root.AppendChild(doc.CreateComment("records"));
+            XmlFileUtil.AddNode(root, "Empty");
             foreach (string strId in new[] { "p1", "p2" })
             {
                 XmlNode record = XmlFileUtil.AddNode(root, "Record");
                 XmlFileUtil.SetValue(record, "Id", strId);
             }
 
+            string strXml = root.OuterXml;
             XmlNode found = XmlFileUtil.SearchNode(root, "Id", "p2");
             string strId2;
             Assert.True(XmlFileUtil.GetValue(found, "Id", out strId2));
             Assert.Equal("p2", strId2);
             Assert.Same(root.LastChild, found);
             Assert.Null(XmlFileUtil.SearchNode(root, "Id", "p3"));
+            Assert.Equal(strXml, root.OuterXml);
         }
 
         [Fact]

@@ -51,7 +51,6 @@ namespace SerializeBasic
             // text. A null value leaves the node empty.
             if (string.IsNullOrEmpty(strKey) || parent == null)
                 return false;
-            XmlDocument doc = parent.OwnerDocument;
             XmlNode node1 = GetChildNode(parent, strKey);
             XmlNode node2 = node1.FirstChild;
             if (node2 != null)
@@ -201,7 +200,6 @@ namespace SerializeBasic
 
         public static XmlNode GetXmlRoot(XmlDocument doc,string strKey)
         {
-            XmlDeclaration xmldecl = doc.FirstChild as XmlDeclaration;
             XmlElement docElement = doc.DocumentElement; //定义docElement
             // An existing root is returned whatever its name. strKey is used only when the
             // document has no root yet.

@@ -57,7 +57,6 @@ namespace SerializeBasic
             pApp = app;
             m_DomDoc = new XmlDocument();
             m_nodeRoute = new Stack<XmlElement>();
-            bool bFound = true;
             if (m_bIsForSave)
             {
                 string strPath = Path.GetDirectoryName(fileName);
@@ -91,13 +90,10 @@ namespace SerializeBasic
                 }
             }
 
-            if (bFound)
-            {
-                var xml= XmlFileUtil.GetXmlRoot(m_DomDoc, strNucMedXmlFileRoot);
-                // The root always sits at the bottom of the route stack. Every Push must be
-                // matched by a Pop so the current node returns to it.
-                m_nodeRoute.Push(xml as XmlElement);
-            }
+            var xml= XmlFileUtil.GetXmlRoot(m_DomDoc, strNucMedXmlFileRoot);
+            // The root always sits at the bottom of the route stack. Every Push must be
+            // matched by a Pop so the current node returns to it.
+            m_nodeRoute.Push(xml as XmlElement);
         }
 
 
@@ -311,7 +307,7 @@ namespace SerializeBasic
         }
         public IApplication GetApp()
         {
-            return (IApplication)pApp;
+            return pApp;
         }
 
         public string GetFileFullName()

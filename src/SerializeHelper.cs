@@ -92,18 +92,18 @@ namespace SerializeBasic
             BindingFlags bindflags = GetBindingFlags(flags);
             // Only members carrying SerializeAttribute take part. The attribute's Name, when
             // non-empty, replaces the member name as the XML tag.
-            IEnumerable<PropertyInfo> propertis = objData.GetType().GetProperties(bindflags).Where(item=> {
+            IEnumerable<PropertyInfo> properties = objData.GetType().GetProperties(bindflags).Where(item=> {
                 var attributes= item.GetCustomAttributes<SerializeAttribute>();
                 return attributes?.Count() > 0;
             });
-            if (propertis ==null||propertis?.Count()<1)
+            if (properties ==null||properties?.Count()<1)
             {
                 return;
             }
 
             // Boxed once, so that loaded values set into a value type reach objData.
             object objBox = objData;
-            foreach(var item in propertis)
+            foreach(var item in properties)
             {
                 string strTagName = item.Name;
                 
@@ -289,9 +289,9 @@ namespace SerializeBasic
                     var strName = typeof(T).Name + index;
                     string strValue = null;
                     serializeStream.Ser(strName, ref strValue);
-                    T point = ConvertManager.Convert<T>(strValue);
+                    T item = ConvertManager.Convert<T>(strValue);
                     
-                    data.Add(point);
+                    data.Add(item);
                 }
                 serializeStream.Pop();
             }

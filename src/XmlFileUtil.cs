@@ -180,10 +180,10 @@ namespace SerializeBasic
             XmlDocument doc = parent.OwnerDocument;
             // Always appends a new element, even if one with the same name exists. This is how
             // list entries get repeated tags.
-            XmlNode writeDown = doc.CreateElement(strKey);
+            XmlNode newNode = doc.CreateElement(strKey);
 
-            AppendChild(parent, writeDown);
-            return writeDown;
+            AppendChild(parent, newNode);
+            return newNode;
         }
 
         /// <summary>

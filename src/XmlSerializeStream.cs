@@ -15,7 +15,7 @@ namespace SerializeBasic
         /// <summary>
         /// Creates the target directory if needed, then writes to the path.
         /// </summary>
-        private void SaveXmlFile(string fileName, XmlDocument m_DomDoc)
+        private void SaveXmlFile(string fileName, XmlDocument xmlDoc)
         {
             string strFilePath = Path.GetDirectoryName(fileName);
             if (!string.IsNullOrEmpty(strFilePath) && !Directory.Exists(strFilePath))
@@ -23,7 +23,7 @@ namespace SerializeBasic
                 Directory.CreateDirectory(strFilePath);
             }
 
-            m_DomDoc.Save(fileName);
+            xmlDoc.Save(fileName);
         }
 
 
